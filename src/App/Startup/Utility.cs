@@ -1,0 +1,530 @@
+/*
+ * Converts a JSON-serialized list of clipboard pieces into several clipboard payloads, each
+ * returned as a DataClipboardForm that pairs a format name with a data string. Every public
+ * converter follows the same path: DeserializeFormatList parses the input, a loop appends a
+ * template for each item according to its type, and the result is wrapped with a format label.
+ * Image values go through pathFormat and are then prefixed with imageDirectory, which is read once
+ * from AppPaths2 when the type is initialized. The converters share no mutable state and can be
+ * called in any order. Only ConvertToHtmlFragment writes to disk, where it copies emoji images
+ * into a cache folder.
+ */
+using System;
+using System.Web;
+using System.IO;
+using System.Diagnostics;
+using System.Text;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using App.ClipboardModels;
+using ClipboardJsonHelpers;
+using FileUtilities;
+using Resources;
+
+namespace App.Startup
+{
+    /// <summary>
+    /// Holds paths that are computed once, when the type is first used, and stay fixed for the life
+    /// of the process.
+    /// </summary>
+    internal class AppPaths2
+    {
+        /// <summary>
+        /// Takes the directory of the running process's main module and appends the cache folder
+        /// name exactly as written, so it does not depend on the working directory.
+        /// </summary>
+        public static readonly string BaseDirectory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "ImageCache/";
+        public static readonly string ImageFolder = "image/";
+    }
+}
+namespace App.ClipboardConversion
+{
+    /// <summary>
+    /// Each public method takes the same JSON text and returns a DataClipboardForm. Item types that
+    /// a method does not handle are skipped without error.
+    /// </summary>
+    internal class ClipboardConverter
+    {
+        /// <summary>
+        /// Copied from AppPaths2.BaseDirectory at type initialization. Every image path in this
+        /// class is this prefix plus the pathFormat result, for example the prefix plus 'ab12\345'
+        /// for the value 'ab12345'.
+        /// </summary>
+        private static readonly string imageDirectory = App.Startup.AppPaths2.BaseDirectory;
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlFragment(string o)
+        {
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            string _datas = "\x1bImageCache/";
+            string source = "<img src=\"ImageCache/{0}\"/>";
+            string _datas3 = "<img src='ImageCache/{1}' style='height:{0}px;'>";
+            string _datas4 = "";
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    _datas4 += source.Replace("{0}", jsonFormatItem.value);
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.emoji)
+                {
+                    string emojiPath = ResourceTable.GetPath(jsonFormatItem.value);
+                    // The cached copy is named by the entry's Offset() number with a .png
+                    // extension under ProcessDirPathEighth, so each emoji maps to exactly one
+                    // cached file.
+                    string cachePath = AppPaths.AppPaths2.ProcessDirPathEighth + ResourceTable.Find(jsonFormatItem.value).Offset().ToString() + ".png";
+                    // Emoji whose source path is null or empty add nothing to the output.
+                    if (emojiPath != null && emojiPath != "")
+                    {
+                        // The copy is made only when the cached file is missing, so repeated
+                        // conversions reuse the earlier copy rather than copying again.
+                        if (!File.Exists(cachePath))
+                        {
+                            FileHelper.TryCopyFile(emojiPath, cachePath, true);
+                        }
+                        _datas4 += _datas3.Replace("{0}", cachePath).Replace("{1}", jsonFormatItem.value);
+                    }
+                }
+            }
+            // Unlike the other converters, this returns null when no item produced output, for
+            // example an empty list or a list holding only emoji without a source path, so callers
+            // must check for null.
+            if (_datas4 != "")
+            {
+                return new FindWindow.Utility.DataClipboardForm
+                {
+                    format = "TEXT",
+                    data = ""+ _datas4+""
+                };
+            }
+            return null;
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToMarkdown(string o)
+        {
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            string _datas = "{0}";
+            string _datas2 = "<img src=\"ImageCache/{0}\"/>";
+            string _datas3 = "{1}";
+            string _datas4 = "";
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    _datas4 += _datas3.Replace("{0}", jsonFormatItem.value);
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    _datas4 += _datas2.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.emoji)
+                {
+                    // Only emoji found in ResourceTable contribute, and they are written as their
+                    // Offset() number rather than as an image.
+                    ResourceTable.Entry emojiItem = ResourceTable.Find(jsonFormatItem.value); if (emojiItem != null) _datas4 += _datas.Replace("{0}", emojiItem.Offset().ToString() ?? "");
+                }
+            }
+            // Always returns a result, wrapped in html and body tags even when nothing was
+            // appended.
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "TEXT",
+                data = "<html><body>"+_datas4+"</body></html>"
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToPlainTextFormat(string o)
+        {
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            string _datas= "<img src=\"{0}\"/>";
+            // Text and emoji values each get one trailing space, so the items 'a' then 'b' produce
+            // 'a b '.
+            string _datas2 = "{0} ";
+            // A string decoded from a one-byte array, appended once after all items.
+            string space = Encoding.UTF8.GetString(new byte[]
+            {
+        0
+            });
+            string _datas3 = "";
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    _datas3 += _datas2.Replace("{0}", jsonFormatItem.value);
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    _datas3 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.emoji)
+                {
+                    _datas3 += _datas2.Replace("{0}", jsonFormatItem.value);
+                }
+            }
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "UnicodeText",
+                data = _datas3 + space
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToUnicodeText(string o)
+        {
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            // Two fixed marker strings decoded from byte arrays bracket every image path. Text is
+            // appended unchanged and emoji items are dropped.
+            string _datas= Encoding.Unicode.GetString(new byte[]
+            {
+        1,
+        0,
+        123,
+        0
+            });
+            string _datas2 = Encoding.Unicode.GetString(new byte[]
+            {
+        125,
+        0,
+        1,
+        0
+            });
+            // Appended once after all items to end the payload.
+            string finishChar = Encoding.Unicode.GetString(new byte[2]);
+            string _datas3 = "";
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    _datas3 += jsonFormatItem.value;
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    // The order is opening marker, image directory, formatted value, then closing
+                    // marker.
+                    _datas3 = string.Concat(new string[]
+                    {
+                _datas3,
+                _datas,
+                        imageDirectory,
+                pathFormat(jsonFormatItem.value),
+                _datas2
+                    });
+                }
+            }
+            _datas3 += finishChar;
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "WCIitemData",
+                data = _datas3
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToEmbeddedImages(string o)
+        {
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            // Fixed header text that is prepended to the fragment unchanged.
+            string _datas1 = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<a><meta charset='utf-8'>";
+            string _datas2 = "<img src = 'ImageCache/{0}' >";
+            string _datas3 = "{0}";
+            string _datas4 = "";
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    _datas4 += _datas3.Replace("{0}", jsonFormatItem.value);
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    _datas4 += _datas2.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                }
+            }
+            // Emoji items are skipped. Text is written raw, so any markup inside a text value
+            // passes straight into the HTML.
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "HTML Format",
+                data = _datas1 + _datas4 + "<a>"
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToJsonItems(string o)
+        {
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            // A typed list is built instead of a string so that JsonConvert can produce the JSON
+            // array, with indented formatting.
+            List<ClipboardItem> list = new List<ClipboardItem>();
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    // Text items get Type 0 and keep their value unchanged.
+                    list.Add(new ClipboardItem
+                    {
+                        Type = 0,
+                        Value = jsonFormatItem.value
+                    });
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    list.Add(new ClipboardItem
+                    {
+                        Type = 2,
+                        Value = imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))
+                    });
+                }
+            }
+            // Serialized using the JsonProperty names, so each entry carries the keys type and
+            // value.
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "WCIitemData",
+                data = JsonConvert.SerializeObject(list, Newtonsoft.Json.Formatting.Indented)
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlData(string o)
+        { 
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            string _datas = "<img src = '{0}' >";
+            string _datas2 = "";
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    _datas2 += jsonFormatItem.value;
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    _datas2 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "")));
+                }
+            }
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "System.String",
+                data = FindWindow.Utility.ClipboardHTMLFormat.GetHtmlDataString(_datas2)
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlWithImageUrls(string o)
+        {
+            Console.WriteLine("GenerateHTMLDataString");
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            // Fixed header text placed first in the final payload.
+            string StartFragment1 = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<html><meta charset='utf-8'><body>";
+            string _datas = "<img src = '{0}' >";
+            string _datas1 = "";
+            string StartFragment = @"<!--StartFragment-->";
+            string EndFragment = @"<!--EndFragment-->"
+            +"</body></html>";
+            _datas1 = @"<!--EndFragment-->";
+            foreach (var jsonFormatItem in obj)
+            {
+                // A text item that is exactly a carriage return becomes a line-break tag, and
+                // continue keeps it from also being appended as text below.
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text && jsonFormatItem.value == "\r")
+                {
+                    _datas1 = _datas1 + @"<br />" ;
+                    continue;
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    _datas1 += jsonFormatItem.value;
+                }
+                else if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    string convertedPath = imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", ""));
+                    // The file at the converted path is read as text, and that text, not the path
+                    // itself, becomes the img src. If reading yields null, the image is left out.
+                    string cachePath = FileHelper.ReadFileText(convertedPath);
+                    if (cachePath != null)
+                    {
+                        _datas1 += _datas.Replace("{0}", cachePath);
+                    }
+                }
+            }
+            // A line break is always added after the last item, even for an empty list.
+            _datas1 += @"<br />";
+
+            // The final layout is the header, the start marker, the accumulated content, then the
+            // end marker followed by the closing body and html tags.
+            string total_data = StartFragment1 + StartFragment + _datas1 + EndFragment;
+
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "HTML Format",
+                data = total_data
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToUrlEncodedImages(string o)
+        {
+            string _datas1 = "";
+            string _datas2 = "";
+            string _datas = "See the image in the browser: \\line <img src=\"file://{0}\">";
+            string _datas3 = "{0}";
+            string _datas4 = "";
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    // Carriage returns in text become the RTF \line control word.
+                    _datas4 += _datas3.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    // The image value is cleaned the same way as in ConvertToJsonItems before
+                    // pathFormat is applied.
+                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("{1}", HttpUtility.UrlEncode(imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))));
+                }
+            }
+            // Writes the payload to the console before returning it.
+            Console.WriteLine(_datas1 + _datas4 + _datas2);
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "Rich Text Format",
+                data = _datas1 + _datas4 + _datas2
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToTextWithImageTags(string o)
+        {
+            // RTF document header shared with ConvertToTextWithLineBreaks. The payload is this
+            // header followed by the items.
+            string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
+            // Each image becomes an INCLUDEPICTURE field pointing at the formatted path. The
+            // template is filled with string.Replace rather than string.Format, so its brace
+            // sequences are emitted exactly as written.
+            string _datas = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par";
+            string _datas2 = "{0} ";
+            string _datas3 = "";
+            string _datas4 = "";
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    // Text gets a trailing space, and each carriage return becomes the RTF \line
+                    // word, so 'a\rb' becomes 'a\line b '.
+                    _datas4 += _datas2.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:")));
+                }
+            }
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "UnicodeText",
+                data = _datas1 + _datas4 + _datas3
+            };
+        }
+
+        public static FindWindow.Utility.DataClipboardForm ConvertToTextWithLineBreaks(string o)
+        {
+            // Uses the same RTF header as ConvertToTextWithImageTags.
+            string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
+            // This image template ends with one extra closing brace compared with the one in
+            // ConvertToTextWithImageTags.
+            string _datas = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par}";
+            string _datas2 = "{0} ";
+            string _datas3 = "";
+            string _datas4 = "";
+            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            foreach (var jsonFormatItem in obj)
+            {
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
+                {
+                    // Carriage returns become '<br>' here rather than the RTF \line word, so
+                    // 'a\rb' becomes 'a<br>b '.
+                    _datas4 += _datas2.Replace("{0}", jsonFormatItem.value).Replace("\r", "<br>");
+                }
+                if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
+                {
+                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:")));
+                }
+            }
+            return new FindWindow.Utility.DataClipboardForm
+            {
+                format = "HTML Format",
+                data = _datas1 + _datas4 + _datas3
+            };
+        }
+
+        /// <summary>
+        /// Inserts a backslash before the last three characters of a value that contains none, so
+        /// 'ab12345' (length 7) becomes 'ab12\345'. Null values and values that already contain a
+        /// backslash come back unchanged.
+        /// </summary>
+        private static string pathFormat(string o)
+        {
+            if (o == null)
+            {
+                return o;
+            }
+            if (o.Contains("\\"))
+            {
+                return o;
+            }
+            // Reached only when there is no backslash, where LastIndexOf gives -1, so this matches
+            // only a three-character value, which is returned as is.
+            if (o.LastIndexOf("\\") == o.Length - 4)
+            {
+                return o;
+            }
+            // Always true at this point. A value of one or two characters, or an empty one, gives
+            // a negative index, and Insert then throws ArgumentOutOfRangeException.
+            if (o.Contains("\\") == false)
+            {
+                return o.Insert(o.Length - 3, "\\");
+            }
+            return o;
+        }
+    }
+}
+namespace App.ClipboardModels
+{
+    /// <summary>
+    /// Serializable item built by ConvertToJsonItems. JsonProperty maps the properties to lowercase
+    /// keys, and the fields start as 0 and an empty string, so an unset item still serializes with
+    /// both keys.
+    /// </summary>
+    internal class ClipboardItem
+    {
+        [JsonProperty("type")]
+        public int Type
+        {
+            get
+            {
+                return _wciItemType;
+            }
+            set
+            {
+                _wciItemType = value;
+            }
+        }
+
+        [JsonProperty("value")]
+        public string Value
+        {
+            get
+            {
+                return _wciItemValue;
+            }
+            set
+            {
+                _wciItemValue = value;
+            }
+        }
+
+        /// <summary>
+        /// The backing fields are hidden from debugger views so that only the properties show.
+        /// </summary>
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private int _wciItemType = 0;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private string _wciItemValue = "";
+    }
+}
