@@ -1,6 +1,6 @@
 /*
  * Pastes one reply into a chosen chat window and can restore the clipboard text that was there
- * before. The window is resolved through f7TNgjFxa into a result that carries a handle and a sign,
+ * before. The window is resolved through Match into a result that carries a handle and a sign,
  * and the sign picks one PasteSender routine, which does the paste. A static flag turns away calls
  * that arrive while a send is running. The clipboard calls need a single-threaded apartment
  * thread, as Windows Forms requires.
@@ -28,7 +28,7 @@ namespace ChatMessaging
             {
                 return;
             }
-            DataFollowWindowResult dataFollowWindowResult = MessageSender.f7TNgjFxa(windowId, false);
+            DataFollowWindowResult dataFollowWindowResult = MessageSender.Match(windowId, false);
             string text = "";
             if (restoreClipboard)
             {

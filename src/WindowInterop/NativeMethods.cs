@@ -74,6 +74,18 @@ namespace WindowInterop
         [DllImport("user32.dll", EntryPoint = "GetOpenClipboardWindow")]
         public extern static int GetOpenClipboardWindow();
 
+        /// <summary>
+        /// The cursor, mouse and keyboard input that the paste routines send to a chat window.
+        /// </summary>
+        [DllImport("user32.dll", EntryPoint = "SetCursorPos")]
+        public extern static bool SetCursorPos(int x, int y);
+
+        [DllImport("user32.dll", EntryPoint = "mouse_event")]
+        public extern static void mouse_event(int flags, int dx, int dy, int data, int extraInfo);
+
+        [DllImport("user32.dll", EntryPoint = "keybd_event")]
+        public extern static void keybd_event(byte vk, byte scan, int flags, int extraInfo);
+
         public delegate bool ChildWindowCallback(int hWnd, string lParam);
     }
 }

@@ -343,7 +343,7 @@ namespace WindowLookup
         {
             if (IsDisabled(windowSign.万能)) return null;
             // Uses the unscaled size, so the thresholds below do not depend on display scaling.
-            Utility.WindowSize size = WindowFinder.GetWindowSizeUnscaled(handle);
+            FindWindow.Utility.WindowSize size = WindowFinder.GetWindowSizeUnscaled(handle);
             // Both limits are strict: a 301 by 201 window is claimed, but a 300 by 500 window is
             // not, and Match then returns null.
             if (size.width > 300 && size.height > 200)

@@ -34,6 +34,14 @@ namespace App.Startup
         /// </summary>
         public static readonly string BaseDirectory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "ImageCache/";
         public static readonly string ImageFolder = "image/";
+        /// <summary>
+        /// The folder ConvertToHtmlFragment copies emoji images into, beside the assembly.
+        /// </summary>
+        public static readonly string ProcessDirPathEighth = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmojiCache/");
+        /// <summary>
+        /// The settings file that keeps each application's on/off flag, beside the assembly.
+        /// </summary>
+        public static readonly string pE3pRyndB = "WindowSign.config";
     }
 }
 namespace App.ClipboardConversion
@@ -74,7 +82,7 @@ namespace App.ClipboardConversion
                     // The cached copy is named by the entry's Offset() number with a .png
                     // extension under ProcessDirPathEighth, so each emoji maps to exactly one
                     // cached file.
-                    string cachePath = AppPaths.AppPaths2.ProcessDirPathEighth + ResourceTable.Find(jsonFormatItem.value).Offset().ToString() + ".png";
+                    string cachePath = App.Startup.AppPaths2.ProcessDirPathEighth + ResourceTable.Find(jsonFormatItem.value).Offset().ToString() + ".png";
                     // Emoji whose source path is null or empty add nothing to the output.
                     if (emojiPath != null && emojiPath != "")
                     {
@@ -302,7 +310,7 @@ namespace App.ClipboardConversion
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "System.String",
-                data = FindWindow.Utility.ClipboardHTMLFormat.GetHtmlDataString(_datas2)
+                data = ClipboardHelpers.ClipboardHelper.HtmlClipboardFormatter.WrapAsHtmlFragment(_datas2)
             };
         }
 
