@@ -29,10 +29,10 @@ namespace App.Startup
     internal class AppPaths2
     {
         /// <summary>
-        /// Takes the directory of the running process's main module and appends the cache folder
-        /// name exactly as written, so it does not depend on the working directory.
+        /// Takes the directory of the running process's main module and appends a separator and
+        /// the cache folder name, so it does not depend on the working directory.
         /// </summary>
-        public static readonly string BaseDirectory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "ImageCache/";
+        public static readonly string BaseDirectory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "/ImageCache/";
         public static readonly string ImageFolder = "image/";
         /// <summary>
         /// The folder ConvertToHtmlFragment copies emoji images into, beside the assembly.
@@ -62,7 +62,7 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToHtmlFragment(string o)
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            string _datas = "\x1bImageCache/";
+            string _datas = "\x1bImageCache/{0}";
             string source = "<img src=\"ImageCache/{0}\"/>";
             string _datas3 = "<img src='ImageCache/{1}' style='height:{0}px;'>";
             string _datas4 = "";
@@ -82,7 +82,7 @@ namespace App.ClipboardConversion
                     // The cached copy is named by the entry's Offset() number with a .png
                     // extension under ProcessDirPathEighth, so each emoji maps to exactly one
                     // cached file.
-                    string cachePath = App.Startup.AppPaths2.ProcessDirPathEighth + ResourceTable.Find(jsonFormatItem.value).Offset().ToString() + ".png";
+                    string cachePath = App.Startup.AppPaths2.ProcessDirPathEighth + ResourceTable.Find(jsonFormatItem.value)?.Offset().ToString() + ".png";
                     // Emoji whose source path is null or empty add nothing to the output.
                     if (emojiPath != null && emojiPath != "")
                     {
@@ -115,7 +115,7 @@ namespace App.ClipboardConversion
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             string _datas = "{0}";
             string _datas2 = "<img src=\"ImageCache/{0}\"/>";
-            string _datas3 = "{1}";
+            string _datas3 = "{0}";
             string _datas4 = "";
             foreach (var jsonFormatItem in obj)
             {
