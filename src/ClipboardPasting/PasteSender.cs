@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using System.Threading;
-using System.Windows.Forms;
 using App.ClipboardConversion;
 using App.ClipboardModels;
 using ClipboardHelpers;
@@ -310,12 +309,12 @@ namespace ClipboardPasting
                 }
                 else
                 {
-                    Clipboard.Clear();
-                    ClipboardHelper.CopyImageFromFile(item.Value);
-                    if (fileFallback && !Clipboard.ContainsImage())
+                    // The image, once loaded, takes the drop list's place on the clipboard.
+                    if (fileFallback)
                     {
                         ClipboardHelper.CopyFileDropList(item.Value);
                     }
+                    ClipboardHelper.CopyImageFromFile(item.Value);
                 }
                 Paste(true, enterEach ? type : sendType.paste);
             }
