@@ -47,145 +47,152 @@ namespace ChatMessaging
             // The flag is set only once a real target exists, so the early returns above never
             // leave the sender busy.
             isIdle = false;
-            // Each sign maps to exactly one paste routine, and several signs share a routine; a
-            // sign with no case here pastes nothing, but its clipboard text is still restored
-            // below.
-            switch (dataFollowWindowResult.sign)
+            try
             {
-                case windowSign.QQ:
-                    PasteSender.PasteJsonContent(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.微信:
-                    PasteSender.PasteAfterSleep(windowId, content, type, fileType);
-                    break;
-                case windowSign.微信企业版:
-                    PasteSender.PasteAfterBottomClickDelay(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.千牛:
-                    PasteSender.PasteTextOrCopyFlag(windowId, content, type, fileType);
-                    break;
-                case windowSign.拼多多PC版本:
-                    PasteSender.hQLmmirTI(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.京麦:
-                    PasteSender.PasteAtOffsetClick(windowId, content, type, fileType);
-                    break;
-                case windowSign.钉钉:
-                    PasteSender.i5hPIRUA2(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.谷歌浏览器:
-                    PasteSender.PasteAfterSleepFocus(windowId, content, type, fileType);
-                    break;
-                case windowSign.QQ企点:
-                    PasteSender.PasteAfterBottomClick(windowId, content, type, fileType);
-                    break;
-
-                case windowSign._53客服:
-                    PasteSender.PasteItemsWithClick(windowId, content, type, fileType);
-                    break;
-                case windowSign.万能:
-                    // This routine serves five different signs, so a change inside it affects all
-                    // of them.
-                    PasteSender.PasteTextFocus(windowId, content, type, fileType);
-                    break;
-                case windowSign.CC客服:
-                    PasteSender.PasteTextFocus(windowId, content, type, fileType);
-                    break;
-                case windowSign.Skype:
-                    PasteSender.PasteItemsWithRightClick(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.百度商桥:
-                    PasteSender.PasteAtLowerClick(windowId, content, type, fileType);
-                    break;
-                case windowSign.忠仕商务通:
-                    PasteSender.PasteTextFocus(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.逍遥模拟器:
-                    PasteSender.PasteTextFocus(windowId, content, type, fileType);
-                    break;
-                case windowSign.LINE:
-                    PasteSender.PasteAfterCenterClick(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.多多管家:
-                    PasteSender.PasteTextAndImageToChild(windowId, content, type, fileType);
-                    break;
-                case windowSign.TotalControl:
-                    PasteSender.PasteTextFocus(windowId, content, type, fileType);
-                    break;
-                case windowSign.用户自家_语音助手:
-                    PasteSender.PasteTextAtFocusAlt(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.信源豆豆:
-                    PasteSender.PasteItemsWithEnterEach(windowId, content, type, fileType);
-                    break;
-
-                case windowSign.Knock:
-                    PasteSender.Knock(windowId, content, type, fileType);
-                    break;
-                case windowSign.微聊:
-                    PasteSender.PasteJsonContent(windowId, content, type, fileType);
-                    break;
-                case windowSign.Telegram:
-                    PasteSender.PasteAfterFocusDelay(windowId, content, type, fileType);
-                    break;
-                case windowSign.WhatsApp:
-                    PasteSender.PasteAfterFocusDelay(windowId, content, type , fileType);
-                    break;
-                case windowSign.custom_YO:
-                    PasteSender.PasteToFirstChildWindow(windowId, content, type , fileType);
-                    break;
-                case windowSign.TQ:
-                    PasteSender.PasteWithShortSleeps(windowId, content, type , fileType);
-                    break;
-                case windowSign.飞鸽客服工作台:
-                    PasteSender.PasteWithFallbackImage(windowId, content, type , fileType);
-                    break;
-                case windowSign.乐信:
-                    PasteSender.PasteAfterCenterClick(windowId, content, type , fileType);
-                    break;
-                case windowSign.Dou聊:
-                    PasteSender.PasteAfterCenterClickDelay(windowId, content, type , fileType);
-                    break;
-                case windowSign.园宝:
-                    PasteSender.PasteAfterCenterClickShort(windowId, content, type , fileType);
-                    break;
-            }
-            // Only text is written back: an image, HTML or file list that was on the clipboard
-            // before the send is not restored.
-            if (restoreClipboard)
-            {
-                // Waits half a second so the target can read the pasted content before the
-                // clipboard is overwritten with the old text.
-                Thread.Sleep(500);
-                if (text == null)
+                // Each sign maps to exactly one paste routine, and several signs share a routine; a
+                // sign with no case here pastes nothing, but its clipboard text is still restored
+                // below.
+                switch (dataFollowWindowResult.sign)
                 {
-                    text = "";
+                    case windowSign.QQ:
+                        PasteSender.PasteJsonContent(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.微信:
+                        PasteSender.PasteAfterSleep(windowId, content, type, fileType);
+                        break;
+                    case windowSign.微信企业版:
+                        PasteSender.PasteAfterBottomClickDelay(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.千牛:
+                        PasteSender.PasteTextOrCopyFlag(windowId, content, type, fileType);
+                        break;
+                    case windowSign.拼多多PC版本:
+                        PasteSender.hQLmmirTI(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.京麦:
+                        PasteSender.PasteAtOffsetClick(windowId, content, type, fileType);
+                        break;
+                    case windowSign.钉钉:
+                        PasteSender.i5hPIRUA2(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.谷歌浏览器:
+                        PasteSender.PasteAfterSleepFocus(windowId, content, type, fileType);
+                        break;
+                    case windowSign.QQ企点:
+                        PasteSender.PasteAfterBottomClick(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign._53客服:
+                        PasteSender.PasteItemsWithClick(windowId, content, type, fileType);
+                        break;
+                    case windowSign.万能:
+                        // This routine serves five different signs, so a change inside it affects all
+                        // of them.
+                        PasteSender.PasteTextFocus(windowId, content, type, fileType);
+                        break;
+                    case windowSign.CC客服:
+                        PasteSender.PasteTextFocus(windowId, content, type, fileType);
+                        break;
+                    case windowSign.Skype:
+                        PasteSender.PasteItemsWithRightClick(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.百度商桥:
+                        PasteSender.PasteAtLowerClick(windowId, content, type, fileType);
+                        break;
+                    case windowSign.忠仕商务通:
+                        PasteSender.PasteTextFocus(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.逍遥模拟器:
+                        PasteSender.PasteTextFocus(windowId, content, type, fileType);
+                        break;
+                    case windowSign.LINE:
+                        PasteSender.PasteAfterCenterClick(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.多多管家:
+                        PasteSender.PasteTextAndImageToChild(windowId, content, type, fileType);
+                        break;
+                    case windowSign.TotalControl:
+                        PasteSender.PasteTextFocus(windowId, content, type, fileType);
+                        break;
+                    case windowSign.用户自家_语音助手:
+                        PasteSender.PasteTextAtFocusAlt(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.信源豆豆:
+                        PasteSender.PasteItemsWithEnterEach(windowId, content, type, fileType);
+                        break;
+
+                    case windowSign.Knock:
+                        PasteSender.Knock(windowId, content, type, fileType);
+                        break;
+                    case windowSign.微聊:
+                        PasteSender.PasteJsonContent(windowId, content, type, fileType);
+                        break;
+                    case windowSign.Telegram:
+                        PasteSender.PasteAfterFocusDelay(windowId, content, type, fileType);
+                        break;
+                    case windowSign.WhatsApp:
+                        PasteSender.PasteAfterFocusDelay(windowId, content, type , fileType);
+                        break;
+                    case windowSign.custom_YO:
+                        PasteSender.PasteToFirstChildWindow(windowId, content, type , fileType);
+                        break;
+                    case windowSign.TQ:
+                        PasteSender.PasteWithShortSleeps(windowId, content, type , fileType);
+                        break;
+                    case windowSign.飞鸽客服工作台:
+                        PasteSender.PasteWithFallbackImage(windowId, content, type , fileType);
+                        break;
+                    case windowSign.乐信:
+                        PasteSender.PasteAfterCenterClick(windowId, content, type , fileType);
+                        break;
+                    case windowSign.Dou聊:
+                        PasteSender.PasteAfterCenterClickDelay(windowId, content, type , fileType);
+                        break;
+                    case windowSign.园宝:
+                        PasteSender.PasteAfterCenterClickShort(windowId, content, type , fileType);
+                        break;
                 }
-                try
+                // Only text is written back: an image, HTML or file list that was on the clipboard
+                // before the send is not restored.
+                if (restoreClipboard)
                 {
-                    // Clipboard.SetText throws on an empty string and when another process holds
-                    // the clipboard open; both cases go to the catch, which only writes a table
-                    // message to the console.
-                    Clipboard.SetText(text);
-                }
-                catch (Exception)
-                {
+                    // Waits half a second so the target can read the pasted content before the
+                    // clipboard is overwritten with the old text.
+                    Thread.Sleep(500);
+                    if (text == null)
                     {
-                        Console.WriteLine(Resources2.StringTable.PxGSRWnSo8(7498));
+                        text = "";
+                    }
+                    try
+                    {
+                        // Clipboard.SetText throws on an empty string and when another process holds
+                        // the clipboard open; both cases go to the catch, which only writes a table
+                        // message to the console.
+                        Clipboard.SetText(text);
+                    }
+                    catch (Exception)
+                    {
+                        {
+                            Console.WriteLine(Resources2.StringTable.PxGSRWnSo8(7498));
+                        }
                     }
                 }
             }
-            // Cleared last, after the restore, so no new send can start while the old text is
-            // being put back.
-            isIdle = true;
+            finally
+            {
+                // Cleared last, after the restore, so no new send can start while the old text is
+                // being put back; cleared as well when a paste routine throws, so later sends still
+                // run.
+                isIdle = true;
+            }
         }
 
         private static bool isIdle = true;

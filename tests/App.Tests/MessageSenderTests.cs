@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using App.ClipboardConversion;
 using ChatMessaging;
 using FindWindow;
+using Newtonsoft.Json;
 using WindowInterop;
 using Xunit;
 
@@ -29,6 +30,15 @@ namespace App.Tests
 
             Assert.Equal(1003, NativeMethods.GetForegroundWindow());
             Assert.Equal(Encoding.Unicode.GetBytes(ClipboardConverter.ConvertToUnicodeText(Reply).data), ((MemoryStream)Clipboard.GetData("WCIitemData")).ToArray());
+        }
+
+        [Fact]
+        public void ASendThatFailsDoesNotStopTheNextOne()
+        {
+            Assert.ThrowsAny<JsonException>(() => MessageSender.SendMessage(1003, "[{\"type\":", sendType.send, false));
+            MessageSender.SendMessage(1003, Reply, sendType.send, false);
+
+            Assert.NotNull(Clipboard.GetData("WCIitemData"));
         }
 
         [Fact]
