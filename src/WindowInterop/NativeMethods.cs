@@ -66,7 +66,7 @@ namespace WindowInterop
         public extern static int GetDeviceCaps(HandleRef hDC, int index);
 
         [DllImport("kernel32.dll", EntryPoint = "lstrcpyn")]
-        public extern static int Lstrcpyn(string destination, string source, int maxLength);
+        public extern static int Lstrcpyn(StringBuilder destination, string source, int maxLength);
 
         [DllImport("user32.dll", EntryPoint = "EnumChildWindows")]
         public extern static bool EnumChildWindows(int hWndParent, NativeMethods.ChildWindowCallback callback, int lParam);
@@ -86,6 +86,6 @@ namespace WindowInterop
         [DllImport("user32.dll", EntryPoint = "keybd_event")]
         public extern static void keybd_event(byte vk, byte scan, int flags, int extraInfo);
 
-        public delegate bool ChildWindowCallback(int hWnd, string lParam);
+        public delegate bool ChildWindowCallback(int hWnd, int lParam);
     }
 }

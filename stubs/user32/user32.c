@@ -10,7 +10,6 @@
  * error, one line each, so a run shows what a chat window would have received.
  */
 #define _DEFAULT_SOURCE
-#include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -27,7 +26,7 @@ typedef struct
 /* Called for each window line; reading stops when it returns 0. */
 typedef int (*window_visitor)(const window *w, void *state);
 
-typedef int (*child_callback)(int handle, const char *param);
+typedef int (*child_callback)(int handle, int param);
 
 static int foreground;
 
@@ -148,7 +147,7 @@ typedef struct
 {
     int parent;
     child_callback callback;
-    const char *param;
+    int param;
 } child_walk;
 
 static int visit_child(const window *w, void *state)
@@ -159,7 +158,7 @@ static int visit_child(const window *w, void *state)
 
 int EnumChildWindows(int parent, child_callback callback, int param)
 {
-    child_walk walk = { parent, callback, (const char *)(intptr_t)param };
+    child_walk walk = { parent, callback, param };
     read_desktop(NULL, 0, visit_child, &walk);
     return 1;
 }
