@@ -38,10 +38,13 @@ namespace ClipboardHelpers
 		{
 			try
 			{
-				// Image.FromFile keeps the file locked while the image is alive; a missing or
-				// unreadable file goes to the catch.
-				Image image = Image.FromFile(filePath);
-                Clipboard.SetImage(image);
+				// Image.FromFile keeps the file locked while the image is alive, so the clipboard
+				// gets a copy and the loaded image is disposed; a missing or unreadable file goes
+				// to the catch.
+				using (Image image = Image.FromFile(filePath))
+				{
+					Clipboard.SetImage(new Bitmap(image));
+				}
 			}
 			catch (Exception)
 			{
@@ -214,9 +217,10 @@ namespace ClipboardHelpers
                 {
                     // Each character is encoded alone through a shared one-element array, so
                     // nothing is allocated per character: 'a' counts 1 byte, 'é' 2 and a CJK
-                    // character 3.
+                    // character 3. Each half of a surrogate pair counts 2, so the pair counts the
+                    // 4 bytes it takes in UTF-8.
                     ClipboardHelper.HtmlClipboardFormatter.singleCharBuffer[0] = builder[i];
-                    byteCount += Encoding.UTF8.GetByteCount(ClipboardHelper.HtmlClipboardFormatter.singleCharBuffer);
+                    byteCount += char.IsSurrogate(builder[i]) ? 2 : Encoding.UTF8.GetByteCount(ClipboardHelper.HtmlClipboardFormatter.singleCharBuffer);
                 }
                 return byteCount;
             }

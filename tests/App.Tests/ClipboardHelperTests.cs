@@ -36,7 +36,7 @@ namespace App.Tests
         }
 
         [Theory]
-        [InlineData("héllo 世界", "héllo 世界")]
+        [InlineData("héllo 世界😀", "héllo 世界😀")]
         [InlineData("[5374] lang='zh'>[5404]>世界é[5478]tail[5388]", "世界é")]
         [InlineData("é[5290]世界[5334]b", "世界")]
         public void TheHtmlHeaderHoldsTheFragmentsUtf8ByteOffsets(string html, string fragment)
