@@ -61,7 +61,7 @@ namespace ClipboardPasting
         {
             Focus(windowId);
             Thread.Sleep(DelayWait);
-            Paste(ClipboardWriter.SetClipboardUtf8WithText(ClipboardConverter.ConvertToTextWithLineBreaks(content), Text(content)), type);
+            Paste(ClipboardWriter.SetClipboardDefaultEncoding(ClipboardConverter.ConvertToTextWithLineBreaks(content), Text(content)), type);
         }
 
         public static void PasteAfterBottomClick(int windowId, string content, sendType type, FileType fileType)
@@ -100,7 +100,7 @@ namespace ClipboardPasting
         {
             Focus(windowId);
             Click(windowId, 0.5, 0.5);
-            Paste(ClipboardWriter.SetClipboardUnicode(ClipboardConverter.ConvertToTextWithImageTags(content)), type);
+            Paste(ClipboardWriter.SetClipboardDefaultEncoding(ClipboardConverter.ConvertToTextWithImageTags(content)), type);
         }
 
         public static void PasteAfterCenterClickDelay(int windowId, string content, sendType type, FileType fileType)

@@ -1,5 +1,7 @@
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using App.ClipboardConversion;
 using App.Startup;
 using ClipboardJsonHelpers;
@@ -28,8 +30,8 @@ namespace App.Tests
         [InlineData("ConvertToHtmlData", "System.String", true, null)]
         [InlineData("ConvertToHtmlWithImageUrls", "HTML Format", false, null)]
         [InlineData("ConvertToUrlEncodedImages", "Rich Text Format", true, null)]
-        [InlineData("ConvertToTextWithImageTags", "UnicodeText", true, null)]
-        [InlineData("ConvertToTextWithLineBreaks", "HTML Format", true, null)]
+        [InlineData("ConvertToTextWithImageTags", "Rich Text Format", true, null)]
+        [InlineData("ConvertToTextWithLineBreaks", "Rich Text Format", true, null)]
         public void EachFormatHoldsTheReplysTextImageAndEmoji(string converter, string format, bool takesImagePath, string emoji)
         {
             DataClipboardForm form = Convert(converter, Reply);
@@ -40,7 +42,12 @@ namespace App.Tests
             string imagePath = AppPaths2.BaseDirectory + "ab12\\345";
             if (takesImagePath)
             {
-                Assert.Contains(converter == "ConvertToJsonItems" ? JsonConvert.ToString(imagePath).Trim('"') : imagePath, form.data);
+                // JSON and RTF both double a backslash.
+                Assert.Contains(converter == "ConvertToJsonItems" || format == "Rich Text Format" ? imagePath.Replace("\\", "\\\\") : imagePath, form.data);
+            }
+            foreach (Match source in Regex.Matches(form.data, "src ?= ?['\"](file://)?([^'\"]*)"))
+            {
+                Assert.True(source.Groups[2].Value.StartsWith(AppPaths2.BaseDirectory) || source.Groups[2].Value.StartsWith(AppPaths2.ProcessDirPathEighth), source.Value);
             }
             if (emoji != null)
             {
@@ -55,7 +62,7 @@ namespace App.Tests
         [Fact]
         public void ImagePathsGetABackslashBeforeTheirLastThreeCharactersUnlessTheyHaveOne()
         {
-            string data = ClipboardConverter.ConvertToTextWithImageTags("[{\"type\":\"image\",\"value\":\"xy98765\"},{\"type\":\"image\",\"value\":\"d\\\\ir5\"},{\"type\":\"image\",\"value\":\"abc\"}]").data;
+            string data = ClipboardConverter.ConvertToPlainTextFormat("[{\"type\":\"image\",\"value\":\"xy98765\"},{\"type\":\"image\",\"value\":\"d\\\\ir5\"},{\"type\":\"image\",\"value\":\"abc\"}]").data;
 
             Assert.Contains(AppPaths2.BaseDirectory + "xy98\\765\"", data);
             Assert.Contains(AppPaths2.BaseDirectory + "d\\ir5\"", data);
@@ -98,13 +105,51 @@ namespace App.Tests
             {
                 string data = ClipboardConverter.ConvertToHtmlWithImageUrls("[{\"type\":\"image\",\"value\":\"tst001\"},{\"type\":\"image\",\"value\":\"tst002\"}]").data;
 
-                Assert.Contains("<!--EndFragment--><img src = 'data:image/png;base64,AAAA' ><br />", data);
+                Assert.Contains("<!--StartFragment--><img src = 'data:image/png;base64,AAAA' ><br /><!--EndFragment-->", data);
                 Assert.DoesNotContain("tst", data);
             }
             finally
             {
                 File.Delete(cached);
             }
+        }
+
+        [Theory]
+        [InlineData("ConvertToEmbeddedImages", "<a>", "世界")]
+        [InlineData("ConvertToHtmlWithImageUrls", "<html>", "世界<br />")]
+        public void TheHtmlHeaderHoldsTheUtf8ByteOffsetsOfTheHtmlAndTheFragment(string converter, string html, string fragment)
+        {
+            string data = Convert(converter, "[{\"type\":\"text\",\"value\":\"世界\"}]").data;
+            byte[] bytes = Encoding.UTF8.GetBytes(data);
+            int start = Offset(data, "StartFragment");
+
+            Assert.Equal(html, Encoding.UTF8.GetString(bytes, Offset(data, "StartHTML"), html.Length));
+            Assert.Equal(bytes.Length, Offset(data, "EndHTML"));
+            Assert.Equal(fragment, Encoding.UTF8.GetString(bytes, start, Offset(data, "EndFragment") - start));
+        }
+
+        private static int Offset(string data, string name)
+        {
+            return int.Parse(Regex.Match(data, name + @":(\d{8})").Groups[1].Value);
+        }
+
+        [Theory]
+        [InlineData("ConvertToUrlEncodedImages")]
+        [InlineData("ConvertToTextWithImageTags")]
+        [InlineData("ConvertToTextWithLineBreaks")]
+        public void EachRtfFormatIsOneClosedDocument(string converter)
+        {
+            string data = Convert(converter, "[{\"type\":\"image\",\"value\":\"ab12345\"},{\"type\":\"text\",\"value\":\"a\\rb\"},{\"type\":\"image\",\"value\":\"cd67890\"}]").data;
+
+            Assert.StartsWith("{\\rtf1", data);
+            Assert.Contains("a\\line b", data);
+            int depth = 0;
+            for (int i = 0; i < data.Length; i++)
+            {
+                depth += data[i] == '{' ? 1 : data[i] == '}' ? -1 : 0;
+                Assert.True(depth > 0 || i == data.Length - 1, "closed at " + i);
+            }
+            Assert.Equal(0, depth);
         }
 
         [Fact]

@@ -62,19 +62,19 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToHtmlFragment(string o)
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            string _datas = "\x1bImageCache/{0}";
-            string source = "<img src=\"ImageCache/{0}\"/>";
-            string _datas3 = "<img src='ImageCache/{1}' style='height:{0}px;'>";
+            string _datas = "{0}";
+            string source = "<img src=\"{0}\"/>";
+            string _datas3 = "<img src='{1}' style='height:{0}px;'>";
             string _datas4 = "";
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas4 += source.Replace("{0}", jsonFormatItem.value);
+                    _datas4 += _datas.Replace("{0}", jsonFormatItem.value);
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                    _datas4 += source.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.emoji)
                 {
@@ -92,7 +92,7 @@ namespace App.ClipboardConversion
                         {
                             FileHelper.TryCopyFile(emojiPath, cachePath, true);
                         }
-                        _datas4 += _datas3.Replace("{0}", cachePath).Replace("{1}", jsonFormatItem.value);
+                        _datas4 += _datas3.Replace("{0}", jsonFormatItem.value).Replace("{1}", cachePath);
                     }
                 }
             }
@@ -114,7 +114,7 @@ namespace App.ClipboardConversion
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             string _datas = "{0}";
-            string _datas2 = "<img src=\"ImageCache/{0}\"/>";
+            string _datas2 = "<img src=\"{0}\"/>";
             string _datas3 = "{0}";
             string _datas4 = "";
             foreach (var jsonFormatItem in obj)
@@ -231,9 +231,9 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToEmbeddedImages(string o)
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            // Fixed header text that is prepended to the fragment unchanged.
+            // Header text whose zero offsets are filled in once the payload is built.
             string _datas1 = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<a><meta charset='utf-8'>";
-            string _datas2 = "<img src = 'ImageCache/{0}' >";
+            string _datas2 = "<img src = '{0}' >";
             string _datas3 = "{0}";
             string _datas4 = "";
             foreach (var jsonFormatItem in obj)
@@ -252,7 +252,7 @@ namespace App.ClipboardConversion
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "HTML Format",
-                data = _datas1 + _datas4 + "<a>"
+                data = FillHtmlOffsets(_datas1 + _datas4 + "<a>", _datas1.Length, _datas1.Length + _datas4.Length)
             };
         }
 
@@ -318,14 +318,13 @@ namespace App.ClipboardConversion
         {
             Console.WriteLine("GenerateHTMLDataString");
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            // Fixed header text placed first in the final payload.
+            // Header text placed first in the final payload, its zero offsets filled in last.
             string StartFragment1 = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<html><meta charset='utf-8'><body>";
             string _datas = "<img src = '{0}' >";
             string _datas1 = "";
             string StartFragment = @"<!--StartFragment-->";
             string EndFragment = @"<!--EndFragment-->"
             +"</body></html>";
-            _datas1 = @"<!--EndFragment-->";
             foreach (var jsonFormatItem in obj)
             {
                 // A text item that is exactly a carriage return becomes a line-break tag, and
@@ -355,8 +354,8 @@ namespace App.ClipboardConversion
             _datas1 += @"<br />";
 
             // The final layout is the header, the start marker, the accumulated content, then the
-            // end marker followed by the closing body and html tags.
-            string total_data = StartFragment1 + StartFragment + _datas1 + EndFragment;
+            // end marker followed by the closing body and html tags; the fragment is the content.
+            string total_data = FillHtmlOffsets(StartFragment1 + StartFragment + _datas1 + EndFragment, (StartFragment1 + StartFragment).Length, (StartFragment1 + StartFragment + _datas1).Length);
 
             return new FindWindow.Utility.DataClipboardForm
             {
@@ -367,8 +366,9 @@ namespace App.ClipboardConversion
 
         public static FindWindow.Utility.DataClipboardForm ConvertToUrlEncodedImages(string o)
         {
-            string _datas1 = "";
-            string _datas2 = "";
+            // The same RTF header as ConvertToTextWithImageTags, and the brace that closes it.
+            string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
+            string _datas2 = "}";
             string _datas = "See the image in the browser: \\line <img src=\"file://{0}\">";
             string _datas3 = "{0}";
             string _datas4 = "";
@@ -384,7 +384,9 @@ namespace App.ClipboardConversion
                 {
                     // The image value is cleaned the same way as in ConvertToJsonItems before
                     // pathFormat is applied.
-                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("{1}", HttpUtility.UrlEncode(imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))));
+                    // RTF reads a backslash as the start of a control word, so the path's
+                    // backslashes are doubled to stay in the text.
+                    _datas4 += _datas.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\")).Replace("{1}", HttpUtility.UrlEncode(imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))));
                 }
             }
             // Writes the payload to the console before returning it.
@@ -399,14 +401,14 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToTextWithImageTags(string o)
         {
             // RTF document header shared with ConvertToTextWithLineBreaks. The payload is this
-            // header followed by the items.
+            // header followed by the items and the brace that closes the document.
             string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
             // Each image becomes an INCLUDEPICTURE field pointing at the formatted path. The
             // template is filled with string.Replace rather than string.Format, so its brace
             // sequences are emitted exactly as written.
             string _datas = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par";
             string _datas2 = "{0} ";
-            string _datas3 = "";
+            string _datas3 = "}";
             string _datas4 = "";
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             foreach (var jsonFormatItem in obj)
@@ -419,12 +421,13 @@ namespace App.ClipboardConversion
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:")));
+                    // The path's backslashes are doubled, or RTF would read them as control words.
+                    _datas4 += _datas.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\"));
                 }
             }
             return new FindWindow.Utility.DataClipboardForm
             {
-                format = "UnicodeText",
+                format = "Rich Text Format",
                 data = _datas1 + _datas4 + _datas3
             };
         }
@@ -433,31 +436,48 @@ namespace App.ClipboardConversion
         {
             // Uses the same RTF header as ConvertToTextWithImageTags.
             string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
-            // This image template ends with one extra closing brace compared with the one in
-            // ConvertToTextWithImageTags.
-            string _datas = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par}";
+            // The same image template as in ConvertToTextWithImageTags.
+            string _datas = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par";
             string _datas2 = "{0} ";
-            string _datas3 = "";
+            string _datas3 = "}";
             string _datas4 = "";
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    // Carriage returns become '<br>' here rather than the RTF \line word, so
-                    // 'a\rb' becomes 'a<br>b '.
-                    _datas4 += _datas2.Replace("{0}", jsonFormatItem.value).Replace("\r", "<br>");
+                    // Carriage returns become the RTF \line word, so 'a\rb' becomes 'a\line b '.
+                    _datas4 += _datas2.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas4 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:")));
+                    // The path's backslashes are doubled, or RTF would read them as control words.
+                    _datas4 += _datas.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\"));
                 }
             }
             return new FindWindow.Utility.DataClipboardForm
             {
-                format = "HTML Format",
+                format = "Rich Text Format",
                 data = _datas1 + _datas4 + _datas3
             };
+        }
+
+        /// <summary>
+        /// Writes into the header's zero placeholders the UTF-8 byte offsets of the HTML, which
+        /// starts at the first '&lt;', of its end, and of the fragment, which runs from the
+        /// character fragmentStart to fragmentEnd. The numbers keep the placeholders' width.
+        /// </summary>
+        private static string FillHtmlOffsets(string data, int fragmentStart, int fragmentEnd)
+        {
+            int headerLength = data.IndexOf('<');
+            string[] names = { "StartHTML", "EndHTML", "StartFragment", "EndFragment" };
+            int[] ends = { headerLength, data.Length, fragmentStart, fragmentEnd };
+            StringBuilder builder = new StringBuilder(data);
+            for (int i = 0; i < names.Length; i++)
+            {
+                builder.Replace(names[i] + ":00000000", names[i] + ":" + Encoding.UTF8.GetByteCount(data.Substring(0, ends[i])).ToString("00000000"), 0, headerLength);
+            }
+            return builder.ToString();
         }
 
         /// <summary>
