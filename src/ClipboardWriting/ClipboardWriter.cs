@@ -247,9 +247,9 @@ namespace ClipboardWriting
             if (r > 0)
             {
                 // The message puts table strings around the results of GetWindowTitle(r) and
-                // rD7picrMQl(r). The notification is of the Information type, and 5 is passed
+                // GetWindowClassName(r). The notification is of the Information type, and 5 is passed
                 // through to ShowNotification.
-                NotificationHelper.ShowNotification(Resources2.StringTable.PxGSRWnSo8(5632), Resources2.StringTable.PxGSRWnSo8(5640) + WindowFinder.GetWindowTitle(r) + Resources2.StringTable.PxGSRWnSo8(5688) + WindowFinder.rD7picrMQl(r), NotificationType.Information, 5, null);
+                NotificationHelper.ShowNotification(Resources2.StringTable.PxGSRWnSo8(5632), Resources2.StringTable.PxGSRWnSo8(5640) + WindowFinder.GetWindowTitle(r) + Resources2.StringTable.PxGSRWnSo8(5688) + WindowFinder.GetWindowClassName(r), NotificationType.Information, 5, null);
                 return true;
             }
             return false;

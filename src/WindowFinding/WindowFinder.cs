@@ -27,7 +27,7 @@ namespace WindowFinding
         /// <summary>
         /// Gives the window's class name.
         /// </summary>
-        public static string rD7picrMQl(int handle)
+        public static string GetWindowClassName(int handle)
         {
             StringBuilder className = new StringBuilder(256);
             NativeMethods.GetClassName(handle, className, className.Capacity);

@@ -1,6 +1,6 @@
 /*
  * Works out which chat or service application a window belongs to by testing its label (from
- * WindowFinder.rD7picrMQl) and title against strings that StringTable.PxGSRWnSo8 returns for fixed
+ * WindowFinder.GetWindowClassName) and title against strings that StringTable.PxGSRWnSo8 returns for fixed
  * keys. It returns a DataFollowWindowResult holding the handle to follow, a border width and a
  * windowSign. Match stores its inputs in static fields and then runs one private matcher per
  * application in a fixed order, and the first non-null result wins. Each matcher first asks
@@ -52,7 +52,7 @@ namespace WindowLookup
         {
             // The fields must be written before the chain below runs, because the matchers take no
             // arguments and read them directly.
-            windowLabel = WindowFinder.rD7picrMQl(windowHandle);
+            windowLabel = WindowFinder.GetWindowClassName(windowHandle);
             windowTitle = WindowFinder.GetWindowTitle(windowHandle);
             handle = windowHandle;
             checkEnabled = onlyEnabled;
