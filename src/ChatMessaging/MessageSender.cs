@@ -69,14 +69,14 @@ namespace ChatMessaging
                         PasteSender.PasteTextOrCopyFlag(windowId, content, type, fileType);
                         break;
                     case windowSign.拼多多PC版本:
-                        PasteSender.hQLmmirTI(windowId, content, type, fileType);
+                        PasteSender.PasteHtmlWithImageUrls(windowId, content, type, fileType);
                         break;
 
                     case windowSign.京麦:
                         PasteSender.PasteAtOffsetClick(windowId, content, type, fileType);
                         break;
                     case windowSign.钉钉:
-                        PasteSender.i5hPIRUA2(windowId, content, type, fileType);
+                        PasteSender.PasteHtmlData(windowId, content, type, fileType);
                         break;
 
                     case windowSign.谷歌浏览器:

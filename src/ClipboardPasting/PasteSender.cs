@@ -200,13 +200,13 @@ namespace ClipboardPasting
             PasteItems(content, type, false, true);
         }
 
-        public static void hQLmmirTI(int windowId, string content, sendType type, FileType fileType)
+        public static void PasteHtmlWithImageUrls(int windowId, string content, sendType type, FileType fileType)
         {
             Focus(windowId);
             Paste(ClipboardWriter.SetClipboardUtf8(ClipboardConverter.ConvertToHtmlWithImageUrls(content)), type);
         }
 
-        public static void i5hPIRUA2(int windowId, string content, sendType type, FileType fileType)
+        public static void PasteHtmlData(int windowId, string content, sendType type, FileType fileType)
         {
             Focus(windowId);
             Paste(ClipboardWriter.SetClipboardUtf8WithText(ClipboardConverter.ConvertToHtmlData(content), Text(content)), type);
