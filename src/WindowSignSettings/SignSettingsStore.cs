@@ -28,7 +28,7 @@ namespace WindowSignSettings
             // contents instead of a shared Configuration object.
             return ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
             {
-                ExeConfigFilename = AppDomain.CurrentDomain.BaseDirectory + App.Startup.AppPaths2.pE3pRyndB
+                ExeConfigFilename = AppDomain.CurrentDomain.BaseDirectory + App.Startup.AppPaths.SettingsFileName
             }, ConfigurationUserLevel.None);
         }
 

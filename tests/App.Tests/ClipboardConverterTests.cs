@@ -39,7 +39,7 @@ namespace App.Tests
             Assert.Equal(format, form.format);
             Assert.Contains("hello", form.data);
             Assert.Contains("世界", form.data);
-            string imagePath = AppPaths2.BaseDirectory + "ab12\\345";
+            string imagePath = AppPaths.BaseDirectory + "ab12\\345";
             if (takesImagePath)
             {
                 // JSON and RTF both double a backslash.
@@ -47,7 +47,7 @@ namespace App.Tests
             }
             foreach (Match source in Regex.Matches(form.data, "src ?= ?['\"](file://)?([^'\"]*)"))
             {
-                Assert.True(source.Groups[2].Value.StartsWith(AppPaths2.BaseDirectory) || source.Groups[2].Value.StartsWith(AppPaths2.ProcessDirPathEighth), source.Value);
+                Assert.True(source.Groups[2].Value.StartsWith(AppPaths.BaseDirectory) || source.Groups[2].Value.StartsWith(AppPaths.EmojiCacheDirectory), source.Value);
             }
             if (emoji != null)
             {
@@ -64,9 +64,9 @@ namespace App.Tests
         {
             string data = ClipboardConverter.ConvertToPlainTextFormat("[{\"type\":\"image\",\"value\":\"xy98765\"},{\"type\":\"image\",\"value\":\"d\\\\ir5\"},{\"type\":\"image\",\"value\":\"abc\"}]").data;
 
-            Assert.Contains(AppPaths2.BaseDirectory + "xy98\\765\"", data);
-            Assert.Contains(AppPaths2.BaseDirectory + "d\\ir5\"", data);
-            Assert.Contains(AppPaths2.BaseDirectory + "abc\"", data);
+            Assert.Contains(AppPaths.BaseDirectory + "xy98\\765\"", data);
+            Assert.Contains(AppPaths.BaseDirectory + "d\\ir5\"", data);
+            Assert.Contains(AppPaths.BaseDirectory + "abc\"", data);
         }
 
         [Fact]
@@ -79,7 +79,7 @@ namespace App.Tests
         [Fact]
         public void AnEmojiImageIsCopiedIntoTheCacheOnceAndThenReused()
         {
-            string cached = AppPaths2.ProcessDirPathEighth + "2.png";
+            string cached = AppPaths.EmojiCacheDirectory + "2.png";
             if (File.Exists(cached))
             {
                 File.Delete(cached);

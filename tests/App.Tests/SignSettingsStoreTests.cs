@@ -29,7 +29,7 @@ namespace App.Tests
         [Fact]
         public void AKeyMissingFromTheFileIsCreatedOnItsFirstRead()
         {
-            File.Delete(AppDomain.CurrentDomain.BaseDirectory + AppPaths2.pE3pRyndB);
+            File.Delete(AppDomain.CurrentDomain.BaseDirectory + AppPaths.SettingsFileName);
 
             Assert.False(SignSettingsStore.GetSignState(windowSign.万能));
             Assert.Equal("", SavedValue(windowSign.万能));

@@ -4,7 +4,7 @@
  * converter follows the same path: DeserializeFormatList parses the input, a loop appends a
  * template for each item according to its type, and the result is wrapped with a format label.
  * Image values go through pathFormat and are then prefixed with imageDirectory, which is read once
- * from AppPaths2 when the type is initialized. The converters share no mutable state and can be
+ * from AppPaths when the type is initialized. The converters share no mutable state and can be
  * called in any order. Only ConvertToHtmlFragment writes to disk, where it copies emoji images
  * into a cache folder.
  */
@@ -26,7 +26,7 @@ namespace App.Startup
     /// Holds paths that are computed once, when the type is first used, and stay fixed for the life
     /// of the process.
     /// </summary>
-    internal class AppPaths2
+    internal class AppPaths
     {
         /// <summary>
         /// Takes the directory of the running process's main module and appends a separator and
@@ -37,11 +37,11 @@ namespace App.Startup
         /// <summary>
         /// The folder ConvertToHtmlFragment copies emoji images into, beside the assembly.
         /// </summary>
-        public static readonly string ProcessDirPathEighth = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmojiCache/");
+        public static readonly string EmojiCacheDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmojiCache/");
         /// <summary>
         /// The settings file that keeps each application's on/off flag, beside the assembly.
         /// </summary>
-        public static readonly string pE3pRyndB = "WindowSign.config";
+        public static readonly string SettingsFileName = "WindowSign.config";
     }
 }
 namespace App.ClipboardConversion
@@ -53,11 +53,11 @@ namespace App.ClipboardConversion
     internal class ClipboardConverter
     {
         /// <summary>
-        /// Copied from AppPaths2.BaseDirectory at type initialization. Every image path in this
+        /// Copied from AppPaths.BaseDirectory at type initialization. Every image path in this
         /// class is this prefix plus the pathFormat result, for example the prefix plus 'ab12\345'
         /// for the value 'ab12345'.
         /// </summary>
-        private static readonly string imageDirectory = App.Startup.AppPaths2.BaseDirectory;
+        private static readonly string imageDirectory = App.Startup.AppPaths.BaseDirectory;
 
         public static FindWindow.Utility.DataClipboardForm ConvertToHtmlFragment(string o)
         {
@@ -80,9 +80,9 @@ namespace App.ClipboardConversion
                 {
                     string emojiPath = ResourceTable.GetPath(jsonFormatItem.value);
                     // The cached copy is named by the entry's Offset() number with a .png
-                    // extension under ProcessDirPathEighth, so each emoji maps to exactly one
+                    // extension under EmojiCacheDirectory, so each emoji maps to exactly one
                     // cached file.
-                    string cachePath = App.Startup.AppPaths2.ProcessDirPathEighth + ResourceTable.Find(jsonFormatItem.value)?.Offset().ToString() + ".png";
+                    string cachePath = App.Startup.AppPaths.EmojiCacheDirectory + ResourceTable.Find(jsonFormatItem.value)?.Offset().ToString() + ".png";
                     // Emoji whose source path is null or empty add nothing to the output.
                     if (emojiPath != null && emojiPath != "")
                     {
