@@ -206,7 +206,7 @@ namespace ClipboardWriting
 
             // Uses the same gate as NotifyIfClipboardBusy, but returns without showing a
             // notification.
-            if (NativeValueProvider.GetNativeValue() > 0)
+            if (NativeValueProvider.GetOpenClipboardWindow() > 0)
             {
                 return;
             }
@@ -243,7 +243,7 @@ namespace ClipboardWriting
         {
             // A positive value blocks the write and is also passed to WindowFinder to build the
             // message. Zero or a negative value lets the write go ahead.
-            int r = NativeValueProvider.GetNativeValue();
+            int r = NativeValueProvider.GetOpenClipboardWindow();
             if (r > 0)
             {
                 // The message puts table strings around the results of GetWindowTitle(r) and

@@ -8,7 +8,7 @@ namespace NativeHelpers
 {
     internal class NativeValueProvider
     {
-        public static int GetNativeValue()
+        public static int GetOpenClipboardWindow()
         {
             return NativeMethods.GetOpenClipboardWindow();
         }
