@@ -62,19 +62,19 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToHtmlFragment(string o)
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            string _datas = "{0}";
-            string source = "<img src=\"{0}\"/>";
-            string _datas3 = "<img src='{1}' style='height:{0}px;'>";
-            string _datas4 = "";
+            string textTemplate = "{0}";
+            string imageTemplate = "<img src=\"{0}\"/>";
+            string emojiTemplate = "<img src='{1}' style='height:{0}px;'>";
+            string content = "";
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas4 += _datas.Replace("{0}", jsonFormatItem.value);
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value);
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas4 += source.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                    content += imageTemplate.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.emoji)
                 {
@@ -92,19 +92,19 @@ namespace App.ClipboardConversion
                         {
                             FileHelper.TryCopyFile(emojiPath, cachePath, true);
                         }
-                        _datas4 += _datas3.Replace("{0}", jsonFormatItem.value).Replace("{1}", cachePath);
+                        content += emojiTemplate.Replace("{0}", jsonFormatItem.value).Replace("{1}", cachePath);
                     }
                 }
             }
             // Unlike the other converters, this returns null when no item produced output, for
             // example an empty list or a list holding only emoji without a source path, so callers
             // must check for null.
-            if (_datas4 != "")
+            if (content != "")
             {
                 return new FindWindow.Utility.DataClipboardForm
                 {
                     format = "TEXT",
-                    data = ""+ _datas4+""
+                    data = content
                 };
             }
             return null;
@@ -113,25 +113,25 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToMarkdown(string o)
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            string _datas = "{0}";
-            string _datas2 = "<img src=\"{0}\"/>";
-            string _datas3 = "{0}";
-            string _datas4 = "";
+            string emojiTemplate = "{0}";
+            string imageTemplate = "<img src=\"{0}\"/>";
+            string textTemplate = "{0}";
+            string content = "";
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas4 += _datas3.Replace("{0}", jsonFormatItem.value);
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value);
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas4 += _datas2.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                    content += imageTemplate.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.emoji)
                 {
                     // Only emoji found in ResourceTable contribute, and they are written as their
                     // Offset() number rather than as an image.
-                    ResourceTable.Entry emojiItem = ResourceTable.Find(jsonFormatItem.value); if (emojiItem != null) _datas4 += _datas.Replace("{0}", emojiItem.Offset().ToString() ?? "");
+                    ResourceTable.Entry emojiItem = ResourceTable.Find(jsonFormatItem.value); if (emojiItem != null) content += emojiTemplate.Replace("{0}", emojiItem.Offset().ToString());
                 }
             }
             // Always returns a result, wrapped in html and body tags even when nothing was
@@ -139,42 +139,42 @@ namespace App.ClipboardConversion
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "TEXT",
-                data = "<html><body>"+_datas4+"</body></html>"
+                data = "<html><body>"+content+"</body></html>"
             };
         }
 
         public static FindWindow.Utility.DataClipboardForm ConvertToPlainTextFormat(string o)
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            string _datas= "<img src=\"{0}\"/>";
+            string imageTemplate = "<img src=\"{0}\"/>";
             // Text and emoji values each get one trailing space, so the items 'a' then 'b' produce
             // 'a b '.
-            string _datas2 = "{0} ";
+            string textTemplate = "{0} ";
             // A string decoded from a one-byte array, appended once after all items.
-            string space = Encoding.UTF8.GetString(new byte[]
+            string terminator = Encoding.UTF8.GetString(new byte[]
             {
         0
             });
-            string _datas3 = "";
+            string content = "";
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas3 += _datas2.Replace("{0}", jsonFormatItem.value);
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value);
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas3 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                    content += imageTemplate.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.emoji)
                 {
-                    _datas3 += _datas2.Replace("{0}", jsonFormatItem.value);
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value);
                 }
             }
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "UnicodeText",
-                data = _datas3 + space
+                data = content + terminator
             };
         }
 
@@ -183,14 +183,14 @@ namespace App.ClipboardConversion
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             // Two fixed marker strings decoded from byte arrays bracket every image path. Text is
             // appended unchanged and emoji items are dropped.
-            string _datas= Encoding.Unicode.GetString(new byte[]
+            string imageStart = Encoding.Unicode.GetString(new byte[]
             {
         1,
         0,
         123,
         0
             });
-            string _datas2 = Encoding.Unicode.GetString(new byte[]
+            string imageEnd = Encoding.Unicode.GetString(new byte[]
             {
         125,
         0,
@@ -199,32 +199,32 @@ namespace App.ClipboardConversion
             });
             // Appended once after all items to end the payload.
             string finishChar = Encoding.Unicode.GetString(new byte[2]);
-            string _datas3 = "";
+            string content = "";
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas3 += jsonFormatItem.value;
+                    content += jsonFormatItem.value;
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
                     // The order is opening marker, image directory, formatted value, then closing
                     // marker.
-                    _datas3 = string.Concat(new string[]
+                    content = string.Concat(new string[]
                     {
-                _datas3,
-                _datas,
+                content,
+                imageStart,
                         imageDirectory,
                 pathFormat(jsonFormatItem.value),
-                _datas2
+                imageEnd
                     });
                 }
             }
-            _datas3 += finishChar;
+            content += finishChar;
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "WCIitemData",
-                data = _datas3
+                data = content
             };
         }
 
@@ -232,19 +232,19 @@ namespace App.ClipboardConversion
         {
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             // Header text whose zero offsets are filled in once the payload is built.
-            string _datas1 = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<a><meta charset='utf-8'>";
-            string _datas2 = "<img src = '{0}' >";
-            string _datas3 = "{0}";
-            string _datas4 = "";
+            string header = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<a><meta charset='utf-8'>";
+            string imageTemplate = "<img src = '{0}' >";
+            string textTemplate = "{0}";
+            string content = "";
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas4 += _datas3.Replace("{0}", jsonFormatItem.value);
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value);
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas4 += _datas2.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
+                    content += imageTemplate.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value));
                 }
             }
             // Emoji items are skipped. Text is written raw, so any markup inside a text value
@@ -252,7 +252,7 @@ namespace App.ClipboardConversion
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "HTML Format",
-                data = FillHtmlOffsets(_datas1 + _datas4 + "<a>", _datas1.Length, _datas1.Length + _datas4.Length)
+                data = FillHtmlOffsets(header + content + "<a>", header.Length, header.Length + content.Length)
             };
         }
 
@@ -294,23 +294,23 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToHtmlData(string o)
         { 
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
-            string _datas = "<img src = '{0}' >";
-            string _datas2 = "";
+            string imageTemplate = "<img src = '{0}' >";
+            string content = "";
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas2 += jsonFormatItem.value;
+                    content += jsonFormatItem.value;
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
-                    _datas2 += _datas.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "")));
+                    content += imageTemplate.Replace("{0}", imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "")));
                 }
             }
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "System.String",
-                data = ClipboardHelpers.ClipboardHelper.HtmlClipboardFormatter.WrapAsHtmlFragment(_datas2)
+                data = ClipboardHelpers.ClipboardHelper.HtmlClipboardFormatter.WrapAsHtmlFragment(content)
             };
         }
 
@@ -319,9 +319,9 @@ namespace App.ClipboardConversion
             Console.WriteLine("GenerateHTMLDataString");
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             // Header text placed first in the final payload, its zero offsets filled in last.
-            string StartFragment1 = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<html><meta charset='utf-8'><body>";
-            string _datas = "<img src = '{0}' >";
-            string _datas1 = "";
+            string header = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<html><meta charset='utf-8'><body>";
+            string imageTemplate = "<img src = '{0}' >";
+            string content = "";
             string StartFragment = @"<!--StartFragment-->";
             string EndFragment = @"<!--EndFragment-->"
             +"</body></html>";
@@ -331,31 +331,31 @@ namespace App.ClipboardConversion
                 // continue keeps it from also being appended as text below.
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text && jsonFormatItem.value == "\r")
                 {
-                    _datas1 = _datas1 + @"<br />" ;
+                    content = content + @"<br />" ;
                     continue;
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
-                    _datas1 += jsonFormatItem.value;
+                    content += jsonFormatItem.value;
                 }
                 else if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
                     string convertedPath = imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", ""));
                     // The file at the converted path is read as text, and that text, not the path
                     // itself, becomes the img src. If reading yields null, the image is left out.
-                    string cachePath = FileHelper.ReadFileText(convertedPath);
-                    if (cachePath != null)
+                    string imageUrl = FileHelper.ReadFileText(convertedPath);
+                    if (imageUrl != null)
                     {
-                        _datas1 += _datas.Replace("{0}", cachePath);
+                        content += imageTemplate.Replace("{0}", imageUrl);
                     }
                 }
             }
             // A line break is always added after the last item, even for an empty list.
-            _datas1 += @"<br />";
+            content += @"<br />";
 
             // The final layout is the header, the start marker, the accumulated content, then the
             // end marker followed by the closing body and html tags; the fragment is the content.
-            string total_data = FillHtmlOffsets(StartFragment1 + StartFragment + _datas1 + EndFragment, (StartFragment1 + StartFragment).Length, (StartFragment1 + StartFragment + _datas1).Length);
+            string total_data = FillHtmlOffsets(header + StartFragment + content + EndFragment, (header + StartFragment).Length, (header + StartFragment + content).Length);
 
             return new FindWindow.Utility.DataClipboardForm
             {
@@ -367,18 +367,18 @@ namespace App.ClipboardConversion
         public static FindWindow.Utility.DataClipboardForm ConvertToUrlEncodedImages(string o)
         {
             // The same RTF header as ConvertToTextWithImageTags, and the brace that closes it.
-            string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
-            string _datas2 = "}";
-            string _datas = "See the image in the browser: \\line <img src=\"file://{0}\">";
-            string _datas3 = "{0}";
-            string _datas4 = "";
+            string header = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
+            string footer = "}";
+            string imageTemplate = "See the image in the browser: \\line <img src=\"file://{0}\">";
+            string textTemplate = "{0}";
+            string content = "";
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
                     // Carriage returns in text become the RTF \line control word.
-                    _datas4 += _datas3.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
@@ -386,15 +386,15 @@ namespace App.ClipboardConversion
                     // pathFormat is applied.
                     // RTF reads a backslash as the start of a control word, so the path's
                     // backslashes are doubled to stay in the text.
-                    _datas4 += _datas.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\")).Replace("{1}", HttpUtility.UrlEncode(imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))));
+                    content += imageTemplate.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\")).Replace("{1}", HttpUtility.UrlEncode(imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))));
                 }
             }
             // Writes the payload to the console before returning it.
-            Console.WriteLine(_datas1 + _datas4 + _datas2);
+            Console.WriteLine(header + content + footer);
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "Rich Text Format",
-                data = _datas1 + _datas4 + _datas2
+                data = header + content + footer
             };
         }
 
@@ -402,14 +402,14 @@ namespace App.ClipboardConversion
         {
             // RTF document header shared with ConvertToTextWithLineBreaks. The payload is this
             // header followed by the items and the brace that closes the document.
-            string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
+            string header = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
             // Each image becomes an INCLUDEPICTURE field pointing at the formatted path. The
             // template is filled with string.Replace rather than string.Format, so its brace
             // sequences are emitted exactly as written.
-            string _datas = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par";
-            string _datas2 = "{0} ";
-            string _datas3 = "}";
-            string _datas4 = "";
+            string imageTemplate = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par";
+            string textTemplate = "{0} ";
+            string footer = "}";
+            string content = "";
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             foreach (var jsonFormatItem in obj)
             {
@@ -417,48 +417,48 @@ namespace App.ClipboardConversion
                 {
                     // Text gets a trailing space, and each carriage return becomes the RTF \line
                     // word, so 'a\rb' becomes 'a\line b '.
-                    _datas4 += _datas2.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
                     // The path's backslashes are doubled, or RTF would read them as control words.
-                    _datas4 += _datas.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\"));
+                    content += imageTemplate.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\"));
                 }
             }
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "Rich Text Format",
-                data = _datas1 + _datas4 + _datas3
+                data = header + content + footer
             };
         }
 
         public static FindWindow.Utility.DataClipboardForm ConvertToTextWithLineBreaks(string o)
         {
             // Uses the same RTF header as ConvertToTextWithImageTags.
-            string _datas1 = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
+            string header = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
             // The same image template as in ConvertToTextWithImageTags.
-            string _datas = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par";
-            string _datas2 = "{0} ";
-            string _datas3 = "}";
-            string _datas4 = "";
+            string imageTemplate = "{{\\field{{\\*\\fldinst{{INCLUDEPICTURE \"{0}\" \\\\* MERGEFORMATINET}}}}{{\\fldrslt{{\\par\r\n}}}}}}\r\n\\f0\\fs21\\par";
+            string textTemplate = "{0} ";
+            string footer = "}";
+            string content = "";
             var obj = ClipboardJsonConverter.DeserializeFormatList(o);
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
                 {
                     // Carriage returns become the RTF \line word, so 'a\rb' becomes 'a\line b '.
-                    _datas4 += _datas2.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
+                    content += textTemplate.Replace("{0}", jsonFormatItem.value).Replace("\r", "\\line ");
                 }
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.image)
                 {
                     // The path's backslashes are doubled, or RTF would read them as control words.
-                    _datas4 += _datas.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\"));
+                    content += imageTemplate.Replace("{0}", (imageDirectory + pathFormat(jsonFormatItem.value.Replace("file://", "").Replace("/c:", "C:"))).Replace("\\", "\\\\"));
                 }
             }
             return new FindWindow.Utility.DataClipboardForm
             {
                 format = "Rich Text Format",
-                data = _datas1 + _datas4 + _datas3
+                data = header + content + footer
             };
         }
 
