@@ -36,10 +36,10 @@ namespace ClipboardWriting
                 }
 
                 // UTF-8 byte counts differ from character counts: "A" is one byte and "é" is two.
-                // That is why the stream is sized by bytes4.Length and not by form.data.Length.
-                byte[] bytes4 = System.Text.Encoding.UTF8.GetBytes(form.data);
-                MemoryStream memoryStream4 = new MemoryStream(bytes4.Length);
-                memoryStream4.Write(bytes4, 0, bytes4.Length);
+                // That is why the stream is sized by bytes.Length and not by form.data.Length.
+                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(form.data);
+                MemoryStream stream = new MemoryStream(bytes.Length);
+                stream.Write(bytes, 0, bytes.Length);
 
                 DataObject data = new DataObject();
                 // Write text matching the image to make it easier to view in other software (such as QQ)
@@ -52,7 +52,7 @@ namespace ClipboardWriting
                 }
                 // All formats sit in one DataObject, so a single clipboard write places them
                 // together.
-                data.SetData(form.format, memoryStream4);
+                data.SetData(form.format, stream);
 
                 // With copy set to true, the data stays on the clipboard after the process exits.
                 // The call makes up to 5 attempts, 200 ms apart, while another process holds the
@@ -61,21 +61,21 @@ namespace ClipboardWriting
                 Clipboard.SetDataObject(data, true, 5, 200);
                 return true;
             }
-            catch (NullReferenceException ex1)
+            catch (NullReferenceException)
             {
                 // Every exception type ends in false, so callers can tell success from failure but
                 // not the cause.
                 return false;
             }
-            catch (ArgumentNullException ex2)
+            catch (ArgumentNullException)
             {
                 return false;
             }
-            catch (System.Text.EncoderFallbackException ex3)
+            catch (System.Text.EncoderFallbackException)
             {
                 return false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -94,32 +94,32 @@ namespace ClipboardWriting
                     return false;
                 }
 
-                byte[] bytes4 = System.Text.Encoding.UTF8.GetBytes(form.data);
-                MemoryStream memoryStream4 = new MemoryStream(bytes4.Length);
-                memoryStream4.Write(bytes4, 0, bytes4.Length);
+                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(form.data);
+                MemoryStream stream = new MemoryStream(bytes.Length);
+                stream.Write(bytes, 0, bytes.Length);
 
                 DataObject data = new DataObject();
                 // Only the UTF-8 custom format is placed on the clipboard; no Text or UnicodeText
                 // entries are added.
-                data.SetData(form.format, memoryStream4);
+                data.SetData(form.format, stream);
 
                 Clipboard.SetDataObject(data, true, 5, 200);
 
                 return true;
             }
-            catch (NullReferenceException ex1)
+            catch (NullReferenceException)
             {
                 return false;
             }
-            catch (ArgumentNullException ex2)
+            catch (ArgumentNullException)
             {
                 return false;
             }
-            catch (System.Text.EncoderFallbackException ex3)
+            catch (System.Text.EncoderFallbackException)
             {
                 return false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -139,22 +139,22 @@ namespace ClipboardWriting
             // On .NET Framework, Encoding.Default is the system ANSI code page, so the bytes
             // depend on the machine's locale. Encoding happens before the try, so only the
             // DataObject and clipboard steps fall under the catch.
-            byte[] bytes1 = System.Text.Encoding.Default.GetBytes(form.data);
-            MemoryStream memoryStream1 = new MemoryStream(bytes1.Length);
-            memoryStream1.Write(bytes1, 0, bytes1.Length);
+            byte[] bytes = System.Text.Encoding.Default.GetBytes(form.data);
+            MemoryStream stream = new MemoryStream(bytes.Length);
+            stream.Write(bytes, 0, bytes.Length);
 
             try
             {
-                DataObject data1 = new DataObject();
+                DataObject data = new DataObject();
                 // Write text matching the image to make it easier to view in other software (such as QQ)
                 if (text != null && text != "")
                 {
-                    data1.SetData(System.Windows.Forms.DataFormats.Text, text);
-                    data1.SetData(System.Windows.Forms.DataFormats.UnicodeText, text);
+                    data.SetData(System.Windows.Forms.DataFormats.Text, text);
+                    data.SetData(System.Windows.Forms.DataFormats.UnicodeText, text);
                 }
-                data1.SetData(form.format, memoryStream1);
+                data.SetData(form.format, stream);
 
-                Clipboard.SetDataObject(data1, true, 5, 200);
+                Clipboard.SetDataObject(data, true, 5, 200);
                 return true;
             }
             catch
@@ -176,22 +176,22 @@ namespace ClipboardWriting
 
             // Encoding.Unicode is UTF-16 little-endian, and GetBytes adds no byte order mark, so
             // "AB" becomes 4 bytes.
-            byte[] bytes1 = System.Text.Encoding.Unicode.GetBytes(form.data);
-            MemoryStream memoryStream1 = new MemoryStream(bytes1.Length);
-            memoryStream1.Write(bytes1, 0, bytes1.Length);
+            byte[] bytes = System.Text.Encoding.Unicode.GetBytes(form.data);
+            MemoryStream stream = new MemoryStream(bytes.Length);
+            stream.Write(bytes, 0, bytes.Length);
 
             try
             {
-                DataObject data1 = new DataObject();
+                DataObject data = new DataObject();
                 // Write text matching the image to make it easier to view in other software (such as QQ)
                 if (text != null && text != "")
                 {
-                    data1.SetData(System.Windows.Forms.DataFormats.Text, text);
-                    data1.SetData(System.Windows.Forms.DataFormats.UnicodeText, text);
+                    data.SetData(System.Windows.Forms.DataFormats.Text, text);
+                    data.SetData(System.Windows.Forms.DataFormats.UnicodeText, text);
                 }
-                data1.SetData(form.format, memoryStream1);
+                data.SetData(form.format, stream);
 
-                Clipboard.SetDataObject(data1, true, 5, 200);
+                Clipboard.SetDataObject(data, true, 5, 200);
                 return true;
             }
             catch
@@ -217,9 +217,9 @@ namespace ClipboardWriting
                 // UnicodeText is set, not Text.
                 if (text != null && text != "")
                 {
-                    DataObject data1 = new DataObject();
-                    data1.SetData(System.Windows.Forms.DataFormats.UnicodeText, text);
-                    Clipboard.SetDataObject(data1, true, 5, 200);
+                    DataObject data = new DataObject();
+                    data.SetData(System.Windows.Forms.DataFormats.UnicodeText, text);
+                    Clipboard.SetDataObject(data, true, 5, 200);
                 }
             }
             catch
@@ -233,9 +233,9 @@ namespace ClipboardWriting
         {
             // Copies the bytes into a new stream sized to fit them, and after Write the position
             // is at the end.
-            MemoryStream memoryStream2 = new MemoryStream(bytes.Length);
-            memoryStream2.Write(bytes, 0, bytes.Length);
-            return memoryStream2;
+            MemoryStream stream = new MemoryStream(bytes.Length);
+            stream.Write(bytes, 0, bytes.Length);
+            return stream;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -243,13 +243,13 @@ namespace ClipboardWriting
         {
             // A positive value blocks the write and is also passed to WindowFinder to build the
             // message. Zero or a negative value lets the write go ahead.
-            int r = NativeValueProvider.GetOpenClipboardWindow();
-            if (r > 0)
+            int clipboardOwner = NativeValueProvider.GetOpenClipboardWindow();
+            if (clipboardOwner > 0)
             {
-                // The message puts table strings around the results of GetWindowTitle(r) and
-                // GetWindowClassName(r). The notification is of the Information type, and 5 is passed
+                // The message puts table strings around the results of GetWindowTitle and
+                // GetWindowClassName. The notification is of the Information type, and 5 is passed
                 // through to ShowNotification.
-                NotificationHelper.ShowNotification(Resources2.StringTable.PxGSRWnSo8(5632), Resources2.StringTable.PxGSRWnSo8(5640) + WindowFinder.GetWindowTitle(r) + Resources2.StringTable.PxGSRWnSo8(5688) + WindowFinder.GetWindowClassName(r), NotificationType.Information, 5, null);
+                NotificationHelper.ShowNotification(Resources2.StringTable.PxGSRWnSo8(5632), Resources2.StringTable.PxGSRWnSo8(5640) + WindowFinder.GetWindowTitle(clipboardOwner) + Resources2.StringTable.PxGSRWnSo8(5688) + WindowFinder.GetWindowClassName(clipboardOwner), NotificationType.Information, 5, null);
                 return true;
             }
             return false;
