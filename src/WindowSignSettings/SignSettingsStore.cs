@@ -38,7 +38,7 @@ namespace WindowSignSettings
         {
             // Example: a sign whose integer value is 3 uses the key "3". The first call reads the
             // file, and later calls return the cached bool even if the file changes.
-            if (!signStates.ContainsKey(sign)) signStates.Add(sign, ReadSetting(((int)sign).ToString() ?? ""));
+            if (!signStates.ContainsKey(sign)) signStates.Add(sign, ReadSetting(((int)sign).ToString()));
             return signStates[sign];
         }
 
@@ -48,7 +48,7 @@ namespace WindowSignSettings
             // If the flag was never read, no cache entry is added, and the next GetSignState reads
             // the value just saved from the file.
             if (signStates.ContainsKey(sign)) signStates[sign] = state;
-            SaveSetting(((int)sign).ToString() ?? "", state);
+            SaveSetting(((int)sign).ToString(), state);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -62,27 +62,27 @@ namespace WindowSignSettings
             {
                 value = Resources2.StringTable.PxGSRWnSo8(5712);
             }
-            Configuration operation2 = OpenExeConfiguration();
+            Configuration config = OpenExeConfiguration();
             try
             {
-                KeyValueConfigurationElement keyValueConfigurationElement2 = operation2.AppSettings.Settings[key];
-                if (keyValueConfigurationElement2 != null)
+                KeyValueConfigurationElement element = config.AppSettings.Settings[key];
+                if (element != null)
                 {
-                    operation2.AppSettings.Settings[key].Value = value;
+                    config.AppSettings.Settings[key].Value = value;
                 }
                 else
                 {
-                    operation2.AppSettings.Settings.Add(key, value);
+                    config.AppSettings.Settings.Add(key, value);
                 }
             }
-            catch (Exception ex1)
+            catch (Exception)
             {
-                operation2.AppSettings.Settings.Add(key, value);
+                config.AppSettings.Settings.Add(key, value);
             }
             // Modified mode writes only changed settings. The refresh makes later
             // ConfigurationManager reads of the PxGSRWnSo8(5724) section load it from disk instead
             // of a cached copy.
-            operation2.Save(ConfigurationSaveMode.Modified);
+            config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection(Resources2.StringTable.PxGSRWnSo8(5724));
             return true;
         }
@@ -119,7 +119,7 @@ namespace WindowSignSettings
                     return false;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 config.AppSettings.Settings.Add(key, "");
                 config.Save(ConfigurationSaveMode.Modified);
