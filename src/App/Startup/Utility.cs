@@ -59,9 +59,9 @@ namespace App.ClipboardConversion
         /// </summary>
         private static readonly string imageDirectory = App.Startup.AppPaths.BaseDirectory;
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlFragment(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlFragment(string json)
         {
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             string textTemplate = "{0}";
             string imageTemplate = "<img src=\"{0}\"/>";
             string emojiTemplate = "<img src='{1}' style='height:{0}px;'>";
@@ -110,9 +110,9 @@ namespace App.ClipboardConversion
             return null;
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToMarkdown(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToMarkdown(string json)
         {
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             string emojiTemplate = "{0}";
             string imageTemplate = "<img src=\"{0}\"/>";
             string textTemplate = "{0}";
@@ -143,9 +143,9 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToPlainTextFormat(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToPlainTextFormat(string json)
         {
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             string imageTemplate = "<img src=\"{0}\"/>";
             // Text and emoji values each get one trailing space, so the items 'a' then 'b' produce
             // 'a b '.
@@ -178,9 +178,9 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToUnicodeText(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToUnicodeText(string json)
         {
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             // Two fixed marker strings decoded from byte arrays bracket every image path. Text is
             // appended unchanged and emoji items are dropped.
             string imageStart = Encoding.Unicode.GetString(new byte[]
@@ -228,9 +228,9 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToEmbeddedImages(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToEmbeddedImages(string json)
         {
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             // Header text whose zero offsets are filled in once the payload is built.
             string header = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<a><meta charset='utf-8'>";
             string imageTemplate = "<img src = '{0}' >";
@@ -256,9 +256,9 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToJsonItems(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToJsonItems(string json)
         {
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             // A typed list is built instead of a string so that JsonConvert can produce the JSON
             // array, with indented formatting.
             List<ClipboardItem> list = new List<ClipboardItem>();
@@ -291,9 +291,9 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlData(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlData(string json)
         { 
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             string imageTemplate = "<img src = '{0}' >";
             string content = "";
             foreach (var jsonFormatItem in obj)
@@ -314,10 +314,10 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlWithImageUrls(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToHtmlWithImageUrls(string json)
         {
             Console.WriteLine("GenerateHTMLDataString");
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             // Header text placed first in the final payload, its zero offsets filled in last.
             string header = "Version:1.0\t\t\t\t\t\t\t\r\nStartHTML:00000000\t\t\t\t\t\t\t\r\nEndHTML:00000000\t\t\t\t\t\t\t\r\nStartFragment:00000000\t\t\t\t\t\t\t\r\nEndFragment:00000000\t\t\t\t\t\t\t\r\n<html><meta charset='utf-8'><body>";
             string imageTemplate = "<img src = '{0}' >";
@@ -364,7 +364,7 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToUrlEncodedImages(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToUrlEncodedImages(string json)
         {
             // The same RTF header as ConvertToTextWithImageTags, and the brace that closes it.
             string header = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
@@ -372,7 +372,7 @@ namespace App.ClipboardConversion
             string imageTemplate = "See the image in the browser: \\line <img src=\"file://{0}\">";
             string textTemplate = "{0}";
             string content = "";
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
@@ -398,7 +398,7 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToTextWithImageTags(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToTextWithImageTags(string json)
         {
             // RTF document header shared with ConvertToTextWithLineBreaks. The payload is this
             // header followed by the items and the brace that closes the document.
@@ -410,7 +410,7 @@ namespace App.ClipboardConversion
             string textTemplate = "{0} ";
             string footer = "}";
             string content = "";
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
@@ -432,7 +432,7 @@ namespace App.ClipboardConversion
             };
         }
 
-        public static FindWindow.Utility.DataClipboardForm ConvertToTextWithLineBreaks(string o)
+        public static FindWindow.Utility.DataClipboardForm ConvertToTextWithLineBreaks(string json)
         {
             // Uses the same RTF header as ConvertToTextWithImageTags.
             string header = "{\\rtf1\\fbidis\\ansi\\ansicpg936\\deff0\\nouicompat\\deflang1033{\\fonttbl{\\f0\\fnil\\fcharset134 Microsoft YaHei UI;}}\r\n{\\*\\generator Riched20 10.0.19041}\\viewkind4\\uc1 \r\n\\pard\\f0\\fs21 ";
@@ -441,7 +441,7 @@ namespace App.ClipboardConversion
             string textTemplate = "{0} ";
             string footer = "}";
             string content = "";
-            var obj = ClipboardJsonConverter.DeserializeFormatList(o);
+            var obj = ClipboardJsonConverter.DeserializeFormatList(json);
             foreach (var jsonFormatItem in obj)
             {
                 if (jsonFormatItem.type == FindWindow.Utility.ClipboardFormatType.text)
