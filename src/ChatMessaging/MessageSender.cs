@@ -180,9 +180,7 @@ namespace ChatMessaging
                     }
                     catch (Exception)
                     {
-                        {
-                            Console.WriteLine(Resources2.StringTable.PxGSRWnSo8(7498));
-                        }
+                        Console.WriteLine(Resources2.StringTable.PxGSRWnSo8(7498));
                     }
                 }
             }

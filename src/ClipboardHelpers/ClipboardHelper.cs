@@ -69,8 +69,7 @@ namespace ClipboardHelpers
 		public static void CopyRawData(string value)
 		{
 			string template = Resources2.StringTable.PxGSRWnSo8(98);
-			string content = "";
-			content += template.Replace(Resources2.StringTable.PxGSRWnSo8(478), value);
+			string content = template.Replace(Resources2.StringTable.PxGSRWnSo8(478), value);
 			string payload = Resources2.StringTable.PxGSRWnSo8(570) + content + Resources2.StringTable.PxGSRWnSo8(666);
 			// Encoding.Default is the system ANSI code page, so characters outside that code page
 			// are replaced and the byte count can differ from the character count.

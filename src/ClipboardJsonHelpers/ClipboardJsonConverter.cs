@@ -175,8 +175,7 @@ namespace ClipboardJsonHelpers
         {
             // Returns whatever Newtonsoft produces without checking it, including null for a JSON
             // null.
-            FindWindow.Utility.JsonFormatList list = JsonConvert.DeserializeObject<FindWindow.Utility.JsonFormatList>(json);
-            return list;
+            return JsonConvert.DeserializeObject<FindWindow.Utility.JsonFormatList>(json);
         }
     }
 }
